@@ -49,9 +49,7 @@ namespace ResourceAssets
             { 
                 if(value != null && !value.EndsWith(".asset"))
                 {
-                    // Reads the current Path to decide, so an existing ".asset" path stops the
-                    // suffix being added to the new value.
-                    value += Path.EndsWith(".asset") ? "" : ".asset";
+                    value += ".asset";
                 }
                 
                 if (value == null) return;
