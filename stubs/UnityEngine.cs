@@ -95,8 +95,7 @@ namespace UnityEngine
             {
                 int at = entry.Key.IndexOf(folder, StringComparison.Ordinal);
                 if (at < 0 || !(entry.Value is T asset)) continue;
-                string name = entry.Key.Substring(at + folder.Length);
-                name = name.Substring(0, name.Length - Path.GetExtension(name).Length);
+                string name = Path.ChangeExtension(entry.Key.Substring(at + folder.Length), null);
                 if (exact ? name != path : !name.StartsWith(path + "/", StringComparison.Ordinal)) continue;
                 // Unity calls OnAfterDeserialize once, when it first loads an asset.
                 if (Loaded.Add(asset)) (asset as ISerializationCallbackReceiver)?.OnAfterDeserialize();
