@@ -154,7 +154,11 @@ public struct GUIDUnion : IComparable<GUIDUnion>, IEqualityComparer<GUIDUnion>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public int CompareTo(GUIDUnion other)
     {
-        return this.GetHashCode().CompareTo(other.GetHashCode());
+        int result = m_Value0.CompareTo(other.m_Value0);
+        if (result == 0) result = m_Value1.CompareTo(other.m_Value1);
+        if (result == 0) result = m_Value2.CompareTo(other.m_Value2);
+        if (result == 0) result = m_Value3.CompareTo(other.m_Value3);
+        return result;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -208,6 +212,10 @@ public struct GUIDUnion : IComparable<GUIDUnion>, IEqualityComparer<GUIDUnion>
         if (hex >= 'a' && hex <= 'f')
         {
             return (int) ((hex - 'a') + 10);
+        }
+        if (hex >= 'A' && hex <= 'F')
+        {
+            return (int) ((hex - 'A') + 10);
         }
         int val = hex - 48;
         

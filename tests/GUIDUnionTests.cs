@@ -20,6 +20,8 @@ public class GUIDUnionTests
         Assert.True(GUIDUnion.Empty().IsNull);
         Assert.False(id.IsNull);
         Assert.Equal(0, id.CompareTo(new GUIDUnion(Hex)));
+        Assert.Equal(id, new GUIDUnion(Hex.ToUpper()));
+        Assert.True(new GUIDUnion(1, 0, 0, 0).CompareTo(new GUIDUnion(2, 0, 0, 0)) < 0);
         List<GUIDUnion> ids = new List<GUIDUnion> { id, new GUIDUnion(1, 2, 3, 4) };
         Assert.Equal(ids, GUIDUnion.FromIntArray(GUIDUnion.ToIntArray(ids)));
     }

@@ -303,8 +303,9 @@ namespace ResourceAssets
                 newItem.AssetGuid = new GUIDUnion(ResourceAssets.ResourceAssetManager.instance.GetGuidFromAssetPath(targetObject));
                 newItem.Path = ResourceAssets.ResourceAssetManager.instance.ResolveResourcesPath(targetObject);
 
-                // Not added to the GUID lookup; the new item is found by id only after RebuildLUT.
                 AssetDescriptions.Add(newItem);
+                // Kept in step with an already built lookup; a duplicate id keeps the first def, as in RebuildLUT.
+                assetDefLUT?.TryAdd(newItem.AssetGuid, newItem);
 
                 return true;
             }
