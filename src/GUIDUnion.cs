@@ -36,8 +36,7 @@ public struct GUIDUnion : IComparable<GUIDUnion>, IEqualityComparer<GUIDUnion>
     {
         try
         {
-            GUIDUnion temp = (GUIDUnion) obj;
-            return (temp == this);
+            return (GUIDUnion) obj == this;
         }
         catch (Exception)
         {
@@ -211,24 +210,22 @@ public struct GUIDUnion : IComparable<GUIDUnion>, IEqualityComparer<GUIDUnion>
         
         if (hex >= 'a' && hex <= 'f')
         {
-            return (int) ((hex - 'a') + 10);
+            return hex - 'a' + 10;
         }
         if (hex >= 'A' && hex <= 'F')
         {
-            return (int) ((hex - 'A') + 10);
+            return hex - 'A' + 10;
         }
-        int val = hex - 48;
-        
-        return val;
+        return hex - 48;
     } 
     
     [MethodImpl(MethodImplOptions.NoInlining)]
     public string AsHex()
     {
-        byte[] getMem = new byte[GUID_PARAMS];
-        Buffer.BlockCopy(AsIntArray(), 0, getMem, 0, GUID_PARAMS);
+        byte[] bytes = new byte[GUID_PARAMS];
+        Buffer.BlockCopy(AsIntArray(), 0, bytes, 0, GUID_PARAMS);
         
-        string hexString = ByteToHexBitFiddle(getMem);
+        string hexString = ByteToHexBitFiddle(bytes);
 
         return hexString.ToLower().Insert(8, "-").Insert(13, "-").Insert(18, "-").Insert(23, "-");
     }
@@ -303,7 +300,7 @@ public struct GUIDUnion : IComparable<GUIDUnion>, IEqualityComparer<GUIDUnion>
 
     private readonly static byte[] GUID_MEM_BYTES;
 
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    [MethodImpl(MethodImplOptions.NoInlining)]
     static GUIDUnion()
     {
         GUID_MEM_BYTES = new byte[GUID_PARAMS];
@@ -319,7 +316,7 @@ public struct GUIDUnion : IComparable<GUIDUnion>, IEqualityComparer<GUIDUnion>
     
     
     // Needed for Photon Serialization
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static short Serialize(StreamBuffer outStream, object customObject)
     {
         GUIDUnion union = (GUIDUnion) customObject;
@@ -332,16 +329,14 @@ public struct GUIDUnion : IComparable<GUIDUnion>, IEqualityComparer<GUIDUnion>
     }
 
     // Needed for Photon Serialization
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static object Deserialize(StreamBuffer inStream, short length)
     {
         byte[] bytes = new byte[GUID_MEM_BYTES.Length];
 
         inStream.Read(bytes, 0, bytes.Length);
 
-        GUIDUnion retVal = new GUIDUnion( System.Runtime.InteropServices.MemoryMarshal.Cast<byte, int>(bytes).ToArray());
-
-        return retVal;
+        return new GUIDUnion(MemoryMarshal.Cast<byte, int>(bytes).ToArray());
     }
 
 }
