@@ -19,10 +19,7 @@ public class GUIDUnionConverter : TypeConverter
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value) 
     {
-
-        GUIDUnion guid = GUIDUnion.FromObject(value);
-        
-        return guid;
+        return GUIDUnion.FromObject(value);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -30,10 +30,8 @@ public class GUIDUnionSerializer : JsonConverter
     [MethodImpl(MethodImplOptions.NoInlining)]
     public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
     {
-        var jToken = JToken.ReadFrom(reader);
-        
         // The token's text is parsed as hex; a token that is not a hex string yields whatever its
         // ToString digits decode to.
-        return new GUIDUnion(jToken);
+        return new GUIDUnion(JToken.ReadFrom(reader));
     }
 }
