@@ -33,7 +33,7 @@ namespace ResourceAssets
                 {
                     // The resource name is the full type name of U, so the asset must sit at
                     // Containers/ under that exact name, namespace included.
-                    instance = (U) Resources.Load($"Containers/{typeof(U)}") as U;
+                    instance = (U) Resources.Load($"Containers/{typeof(U)}");
                     // Runs only on the first successful load; a missing resource leaves instance
                     // null and is retried on every access.
                     instance?.OnContainerInstanceLoaded();
@@ -79,7 +79,7 @@ namespace ResourceAssets
             
             // Stored only when something survives cleaning; an input such as "  ..  " leaves the
             // previous key untouched.
-            containerKey = $"{output}";
+            containerKey = output;
             return true;
         }
         
@@ -155,8 +155,7 @@ namespace ResourceAssets
                 RebuildLUT();
             }
 
-            bool found = assetDefLUT.TryGetValue(guid, out asset);
-            return found;
+            return assetDefLUT.TryGetValue(guid, out asset);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -300,8 +299,8 @@ namespace ResourceAssets
 
                 // Id and path come from the manager; the Path setter below also rewrites AssetGuid
                 // from the cleaned path.
-                newItem.AssetGuid = new GUIDUnion(ResourceAssets.ResourceAssetManager.instance.GetGuidFromAssetPath(targetObject));
-                newItem.Path = ResourceAssets.ResourceAssetManager.instance.ResolveResourcesPath(targetObject);
+                newItem.AssetGuid = new GUIDUnion(ResourceAssetManager.instance.GetGuidFromAssetPath(targetObject));
+                newItem.Path = ResourceAssetManager.instance.ResolveResourcesPath(targetObject);
 
                 AssetDescriptions.Add(newItem);
                 // Kept in step with an already built lookup; a duplicate id keeps the first def, as in RebuildLUT.

@@ -11,7 +11,7 @@ namespace ResourceAssets
     public abstract class ResourceAssetDef<T> : IResourceAsset where T : UnityEngine.Object
     {
         [ReadonlyResourceAssetRef]
-        public ResourceAssets.ResourceAssetRef Ref = new ResourceAssets.ResourceAssetRef();
+        public ResourceAssetRef Ref = new ResourceAssetRef();
         
         // Not Serialized
         [Newtonsoft.Json.JsonIgnore]

@@ -238,9 +238,7 @@ namespace ResourceAssets
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerator PreloadAssetAsync()
         {
-            
-            T item = this.LoadAsset<T>();
-            this.ResourceAsset = item;
+            this.ResourceAsset = this.LoadAsset<T>();
             // Loads synchronously; the yield only lets a coroutine caller resume on the next
             // frame.
             yield return null;
